@@ -64,7 +64,8 @@ namespace PreyCustomAction
             {
                 string activeSync = null;
                 // A null name reads the key's default value, which holds the path to ceappmgr.exe.
-                activeSync = activeSyncKey.GetValue(null).ToString();
+                activeSync = activeSyncKey.GetValue(null) as string;
+                activeSyncKey.Close();
                 // Quoted so the path, which contains spaces, reaches the application manager as
                 // one argument.
                 string filesInstallerPath = "\"" + @"C:\Program Files\Example Studio\Prey 3D\PreyStage1.ini" + "\"";
@@ -87,6 +88,7 @@ namespace PreyCustomAction
                         p.Start();
                         while(!p.HasExited) {
                         }
+                        p.Close();
                     }
                     else
                     {
