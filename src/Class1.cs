@@ -55,16 +55,14 @@ namespace PreyCustomAction
         public override void Commit(IDictionary savedState)
         {
             base.Commit(savedState);
-            RegistryKey activeSyncKey = null;
             // If this App Paths key is absent, the sync software counts as not installed and
             // commit fails.
-            activeSyncKey = Registry.LocalMachine.OpenSubKey(@"Software\microsoft\windows\currentversion\app paths\ceappmgr.exe");
+            RegistryKey activeSyncKey = Registry.LocalMachine.OpenSubKey(@"Software\microsoft\windows\currentversion\app paths\ceappmgr.exe");
 
             if (activeSyncKey != null)
             {
-                string activeSync = null;
                 // A null name reads the key's default value, which holds the path to ceappmgr.exe.
-                activeSync = activeSyncKey.GetValue(null) as string;
+                string activeSync = activeSyncKey.GetValue(null) as string;
                 activeSyncKey.Close();
                 // Quoted so the path, which contains spaces, reaches the application manager as
                 // one argument.
