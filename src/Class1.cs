@@ -41,7 +41,6 @@ namespace PreyCustomAction
         }
 
         public PreyInstallerClass()
-            : base()
         {
             InitializeComponent();
         }
